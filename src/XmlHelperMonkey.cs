@@ -30,10 +30,10 @@ namespace Torritix_PV_Util_Helper
         /// <summary>
         /// Writes a Configuration element each to the console or outputFile
         /// </summary>
-        private static void Write(bool stdOut, string outputFile, string rootName, List<tConfiguration> configurations, Func<tConfiguration, XAttribute> State)
+        private static void Write(bool stdOut, string outputFile, string rootName, List<tConfiguration> configurations, Func<tConfiguration, XAttribute> state)
         {
             XElement Root = new XElement(rootName, configurations.Select(Configuration => new XElement("Configuration",
-                new XAttribute("name", Configuration.Name), new XAttribute("version", Configuration.Version), State(Configuration))));
+                new XAttribute("name", Configuration.Name), new XAttribute("version", Configuration.Version), state(Configuration))));
 
             if (stdOut) Console.WriteLine(Root);
             else Root.Save(outputFile);
