@@ -73,8 +73,11 @@ namespace Torritix_PV_Util_NASDUP_Framework
 
             foreach (tConfiguration Configuration in Configurations)
             {
-                Configuration.Result = "Current";
-                if (Configuration.InstalledVersion == Configuration.Version) continue;
+                if (Configuration.InstalledVersion == Configuration.Version)
+                {
+                    Configuration.Result = "Current";
+                    continue;
+                }
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Configuration.Target));

@@ -42,12 +42,12 @@ namespace PelleVio.Tests
         public void InventoryGoesToTheConsoleOrTheFileNamedByF()
         {
             string Config = Path.Combine(Example, "pellevio.config"), OutputFile = Path.GetTempFileName();
-            var Console = Run("-inventory", "-config", Config);
-            Assert.Contains("name=\"Firmware\" version=\"1.2.0\" installedVersion=\"\"", Console.Out);
-            Assert.Contains("name=\"Agent\" version=\"3.1\" installedVersion=\"\"", Console.Out);
+            var Inventory = Run("-inventory", "-config", Config);
+            Assert.Contains("name=\"Firmware\" version=\"1.2.0\" installedVersion=\"\"", Inventory.Out);
+            Assert.Contains("name=\"Agent\" version=\"3.1\" installedVersion=\"\"", Inventory.Out);
 
             Assert.Equal("", Run("-INVENTORY", "-config", Config, "-f", OutputFile).Out);
-            Assert.Contains(Console.Out.Trim(), File.ReadAllText(OutputFile));
+            Assert.Contains(Inventory.Out.Trim(), File.ReadAllText(OutputFile));
         }
 
         [Theory]
