@@ -134,19 +134,19 @@ namespace PelleVio
             {
                 case tValue.kInventory:
                     ExitValue = Engine.Inventory();
-                    XmlHelperMonkey.WriteXmlInventoryOutput(StdOut, OutputFile, Engine.Configurations);
+                    XmlHelper.WriteXmlInventoryOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
                 case tValue.kExecution:
                     ExitValue = Engine.Execute();
-                    XmlHelperMonkey.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
+                    XmlHelper.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
                 case tValue.kInstallParkedComponents:
                     // -installParkedComponents runs Execute with the archive named by -c; if -c
                     // was not given, ArchiveFile is still the empty string.
                     ExitValue = Engine.Execute(ArchiveFile);  // Subconfiguration is same as archive file
-                    XmlHelperMonkey.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
+                    XmlHelper.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
                 case tValue.kUninstall:

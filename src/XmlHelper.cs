@@ -9,7 +9,7 @@ namespace Torritix_PV_Util_Helper
     /// <summary>
     /// Writes the engine's results as XML
     /// </summary>
-    public static class XmlHelperMonkey
+    public static class XmlHelper
     {
         /// <summary>
         /// Writes each configuration's package and installed versions
