@@ -34,7 +34,7 @@ namespace PelleVio
         /// <summary>
         /// Command to execute
         /// </summary>
-        private enum tValue
+        private enum tCommand
         {
             /// <summary>
             /// Kept first so that a new tAction's Action, read as this enum, means no action
@@ -71,20 +71,20 @@ namespace PelleVio
                 // last one wins.
                 if (args[i].Equals(_tagInventory, StringComparison.OrdinalIgnoreCase))   // Inventory tag
                 {
-                    Action.Action = (byte)tValue.kInventory;
+                    Action.Action = (byte)tCommand.kInventory;
                 }
 
                 else if (args[i].Equals(_tagUninstall, StringComparison.OrdinalIgnoreCase))   // Uninstall tag
                 {
-                    Action.Action = (byte)tValue.kUninstall;
+                    Action.Action = (byte)tCommand.kUninstall;
                 }
                 else if (args[i].Equals(_tagExecute, StringComparison.OrdinalIgnoreCase)) // Execution tag
                 {
-                    Action.Action = (byte)tValue.kExecution;
+                    Action.Action = (byte)tCommand.kExecution;
                 }
                 else if (args[i].Equals(_tagInstallParked, StringComparison.OrdinalIgnoreCase))
                 {
-                    Action.Action = (byte)tValue.kInstallParkedComponents;
+                    Action.Action = (byte)tCommand.kInstallParkedComponents;
                 }
                 else if (args[i].Equals(_tagFilename, StringComparison.OrdinalIgnoreCase)) // Filename tag
                 {
@@ -130,26 +130,26 @@ namespace PelleVio
             int ExitValue = 0;
 
             // Process execution request
-            switch ((tValue)Action.Action)
+            switch ((tCommand)Action.Action)
             {
-                case tValue.kInventory:
+                case tCommand.kInventory:
                     ExitValue = Engine.Inventory();
                     XmlHelper.WriteXmlInventoryOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
-                case tValue.kExecution:
+                case tCommand.kExecution:
                     ExitValue = Engine.Execute();
                     XmlHelper.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
-                case tValue.kInstallParkedComponents:
+                case tCommand.kInstallParkedComponents:
                     // -installParkedComponents runs Execute with the archive named by -c; if -c
                     // was not given, ArchiveFile is still the empty string.
                     ExitValue = Engine.Execute(ArchiveFile);  // Subconfiguration is same as archive file
                     XmlHelper.WriteXmlExecutionOutput(StdOut, OutputFile, Engine.Configurations);
                     break;
 
-                case tValue.kUninstall:
+                case tCommand.kUninstall:
                     // Uninstall writes no XML and leaves ExitValue at 0, so the process reports
                     // success whatever the engine does.
                     Engine.Uninstall();
