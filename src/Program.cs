@@ -89,7 +89,7 @@ namespace PelleVio
                 else if (args[i].Equals(_tagFilename, StringComparison.OrdinalIgnoreCase)) // Filename tag
                 {
                     // Check for valid argument
-                    if ((args.Length) <= i + 1) throw new System.FormatException();
+                    if (args.Length <= i + 1) throw new System.FormatException();
 
                     // Giving -f sends the XML to the named file instead of the console.
                     StdOut = false;
@@ -101,7 +101,7 @@ namespace PelleVio
                 else if (args[i].Equals(_tagConfigFile, StringComparison.OrdinalIgnoreCase)) // Config File tag
                 {
                     // Check for valid argument
-                    if ((args.Length) <= i + 1) throw new System.FormatException();
+                    if (args.Length <= i + 1) throw new System.FormatException();
 
                     i = i + 1;
                     ConfigFile = args[i].Trim();
@@ -110,7 +110,7 @@ namespace PelleVio
                 else if (args[i].Equals(_tagSubconfiguration, StringComparison.OrdinalIgnoreCase)) // Subconfiguration tag
                 {
                     // Check for valid argument
-                    if ((args.Length) <= i + 1) throw new System.FormatException();
+                    if (args.Length <= i + 1) throw new System.FormatException();
 
                     i = i + 1;
                     ArchiveFile = args[i].Trim();
