@@ -33,8 +33,14 @@ namespace Torritix_PV_Util_NASDUP_Framework
         /// </summary>
         private string _configFile;
 
+        /// <summary>
+        /// Configurations the last job read
+        /// </summary>
         public List<tConfiguration> Configurations;
 
+        /// <summary>
+        /// Constructor
+        /// </summary>
         public tEngine(string configFile)
         {
             _configFile = configFile;

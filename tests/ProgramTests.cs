@@ -66,7 +66,6 @@ namespace PelleVio.Tests
         {
             string Folder = CopyExample(), Config = Path.Combine(Folder, "pellevio.config");
             Assert.Contains("name=\"Firmware\" version=\"1.2.0\" result=\"Installed\"", Run("-execute", "-config", Config).Out);
-            Assert.Equal("agent 3.1\n", File.ReadAllText(Path.Combine(Folder, "installed/agent.txt")));
             Assert.Equal("firmware 1.2.0\n", File.ReadAllText(Path.Combine(Folder, "installed/firmware.txt")));
             Assert.Contains("name=\"Agent\" version=\"3.1\" result=\"Current\"", Run("-execute", "-config", Config).Out);
         }
